@@ -130,7 +130,7 @@ namespace TvWeatherClock.Services
             if (actualLanguageChanged || locationChanged)
             {
                 _weatherController.ResetTickerFromBeginning();
-                _weatherController.RefreshAsync(userInitiated: false);
+                _weatherController.RefreshAsync(manual: false);
             }
         }
 

@@ -6,21 +6,6 @@ using TvWeatherClock.ViewModels;
 namespace TvWeatherClock.Services;
 
 /// <summary>
-/// Result of startup that the application keeps so it can later shut down and reach the weather
-/// controller; the milestone callback is carried along so later stages can keep reporting.
-/// </summary>
-internal readonly record struct AppStartupRuntime(
-    AppShutdownController ShutdownController,
-    AppWeatherController WeatherController,
-    Action<string>? MarkStartupMilestone);
-
-internal readonly record struct AppStartupMainContext(
-    ClockService ClockService,
-    AppWeatherController WeatherController,
-    MainClockViewModel MainViewModel,
-    MainClockWindow MainWindow);
-
-/// <summary>
 /// Builds services, windows and controllers in dependency order and starts the clock and weather
 /// timer last, so that no tick or refresh fires before its listeners exist.
 /// </summary>

@@ -1,0 +1,6 @@
+namespace TvWeatherClock.Models;
+
+public sealed class TraySettings
+{
+    public bool StartVisible { get; set; } = true;
+}
