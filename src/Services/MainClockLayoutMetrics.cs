@@ -1,0 +1,75 @@
+using System.Windows;
+
+namespace TvWeatherClock.Services;
+
+/// <summary>
+/// Sizes of the main window parts at a display scale: each is its size at scale 1 times the scale.
+/// At scale 1 the time fits the 203 (328 with seconds) clock column of ClockWeatherLayoutCalculator,
+/// the temperature the 104 icon width, and the daily columns the 433 width of clock plus weather.
+/// </summary>
+public sealed record MainClockLayoutMetrics(
+    double BackgroundPadding,
+    double TimeFontSize,
+    double TimeMinFontSize,
+    double DateWidth,
+    double DateFontSize,
+    double DateMinFontSize,
+    double WeatherSummaryFontSize,
+    double WeatherSummaryMinFontSize,
+    Thickness WeatherTextMargin,
+    double TemperatureWidth,
+    Thickness TemperatureMargin,
+    double TemperatureFontSize,
+    double TemperatureMinFontSize,
+    Thickness DetailPanelMargin,
+    double DetailFontSize,
+    double DetailMinFontSize,
+    double DailyFontSize,
+    double DailyMinFontSize,
+    Thickness DailyRowsMargin,
+    Thickness DailyRowMargin,
+    double DailyDayColumnWidth,
+    double DailyWeatherColumnWidth,
+    double DailyTemperatureColumnWidth,
+    double DailyPrecipitationColumnWidth,
+    double DailyWeatherIconTextGap,
+    double DailyWeatherIconWidth,
+    double DailyWeatherIconHeight,
+    double TickerFontSize,
+    double TickerPanelHeight,
+    double TickerSpeed,
+    double WarningFontSize)
+{
+    public static MainClockLayoutMetrics Create(double scale) => new(
+        BackgroundPadding: 10 * scale,
+        TimeFontSize: 72 * scale,
+        TimeMinFontSize: 36 * scale,
+        DateWidth: 200 * scale,
+        DateFontSize: 24 * scale,
+        DateMinFontSize: 12 * scale,
+        WeatherSummaryFontSize: 22 * scale,
+        WeatherSummaryMinFontSize: 11 * scale,
+        WeatherTextMargin: new Thickness(0, 2 * scale, 0, 0),
+        TemperatureWidth: 104 * scale,
+        TemperatureMargin: new Thickness(0, 2 * scale, 0, 0),
+        TemperatureFontSize: 28 * scale,
+        TemperatureMinFontSize: 14 * scale,
+        DetailPanelMargin: new Thickness(0, 6 * scale, 0, 0),
+        DetailFontSize: 18 * scale,
+        DetailMinFontSize: 10 * scale,
+        DailyFontSize: 18 * scale,
+        DailyMinFontSize: 10 * scale,
+        DailyRowsMargin: new Thickness(0, 4 * scale, 0, 0),
+        DailyRowMargin: new Thickness(0, 1 * scale, 0, 0),
+        DailyDayColumnWidth: 96 * scale,
+        DailyWeatherColumnWidth: 110 * scale,
+        DailyTemperatureColumnWidth: 124 * scale,
+        DailyPrecipitationColumnWidth: 72 * scale,
+        DailyWeatherIconTextGap: 4 * scale,
+        DailyWeatherIconWidth: 26 * scale,
+        DailyWeatherIconHeight: 22 * scale,
+        TickerFontSize: 20 * scale,
+        TickerPanelHeight: 30 * scale,
+        TickerSpeed: 56 * scale,
+        WarningFontSize: 16 * scale);
+}

@@ -1,0 +1,9 @@
+namespace TvWeatherClock.Services;
+
+public enum WindowPlacementCorner
+{
+    TopLeft,
+    TopRight,
+    BottomLeft,
+    BottomRight
+}
