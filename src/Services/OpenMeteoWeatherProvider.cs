@@ -33,7 +33,7 @@ public sealed class OpenMeteoWeatherProvider
         timeout.CancelAfter(_timeout);
         var url = string.Create(
             CultureInfo.InvariantCulture,
-            $"{ForecastUrl}?latitude={location.Latitude}&longitude={location.Longitude}&current={CurrentFields}&daily={DailyFields}&timezone=auto&forecast_days=3&wind_speed_unit=ms");
+            $"{ForecastUrl}?latitude={location.Latitude}&longitude={location.Longitude}&current={CurrentFields}&daily={DailyFields}&timezone=auto&forecast_days=3&wind_speed_unit=ms&language={LocalizationService.GetOpenMeteoLanguageCode()}");
         using var response = await _httpClient.GetAsync(url, timeout.Token);
         response.EnsureSuccessStatusCode();
         await using var stream = await response.Content.ReadAsStreamAsync(timeout.Token);
