@@ -13,4 +13,17 @@ public sealed class DisplayModePresetCatalogTests
     {
         Assert.Equal(expectedKey, DisplayModePresetCatalog.Get(displayMode).Key);
     }
+
+    [Theory]
+    [InlineData("compactclock", true, false, false)]
+    [InlineData("Detail", false, true, false)]
+    [InlineData("DetailTicker", false, true, true)]
+    [InlineData("LiveStreaming", false, false, true)]
+    [InlineData("Standard", false, false, false)]
+    public void ModeFlagsFollowThePreset(string displayMode, bool clockOnly, bool detailed, bool ticker)
+    {
+        Assert.Equal(
+            (clockOnly, detailed, ticker),
+            (DisplayModeService.IsClockOnly(displayMode), DisplayModeService.IsDetailed(displayMode), DisplayModeService.IsDetailTicker(displayMode)));
+    }
 }
