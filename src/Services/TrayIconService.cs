@@ -119,8 +119,10 @@ public sealed class TrayIconService : IDisposable
     private void OnMenuOpened(object sender, RoutedEventArgs e)
     {
         // A menu opened from the tray closes on an outside click only if its popup is the
-        // foreground window.
-        if (PresentationSource.FromVisual(_menu) is HwndSource source)
+        // foreground window. Opened from the clock, the clock stays active: taking the foreground
+        // from it would raise its topmost re-apply above the menu.
+        if (!Application.Current.Windows.OfType<Window>().Any(window => window.IsActive)
+            && PresentationSource.FromVisual(_menu) is HwndSource source)
         {
             SetForegroundWindow(source.Handle);
         }
