@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Interop;
 using TvWeatherClock.Models;
 using TvWeatherClock.ViewModels;
 
@@ -67,6 +68,8 @@ namespace TvWeatherClock.Services
 
         public void OpenWindow()
         {
+            // A window that has never been shown has no handle, and WPF refuses it as an owner.
+            new WindowInteropHelper(_mainWindow).EnsureHandle();
             var settingsWindow = new SettingsWindow(
                 _settings,
                 _settingsService,

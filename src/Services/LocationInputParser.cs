@@ -29,7 +29,9 @@ public static class LocationInputParser
         }
 
         if (!double.TryParse(latitudeText?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
-            || !double.TryParse(longitudeText?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
+            || !double.TryParse(longitudeText?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude)
+            || double.IsNaN(latitude)
+            || double.IsNaN(longitude))
         {
             error = LocalizationService.Get("ValidationLatLonNumber");
             return false;

@@ -89,7 +89,11 @@ public sealed class WeatherViewModel : ViewModelBase
 
     private void BuildTexts()
     {
-        LocationText = (_shown?.Location ?? _settings.Weather.Location).DisplayName;
+        var location = _shown?.Location ?? _settings.Weather.Location;
+        // The unresolved current-location entry may have been named before the language applied.
+        LocationText = location is { IsCurrentLocation: true, LastResolvedAt: null }
+            ? LocalizationService.Get("CurrentLocationAuto")
+            : location.DisplayName;
         WarningText = _warning ?? "";
         if (_shown?.Current is not { } current)
         {

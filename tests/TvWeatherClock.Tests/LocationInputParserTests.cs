@@ -9,6 +9,7 @@ public sealed class LocationInputParserTests
     [InlineData(" ", "35", "139", "ValidationLocationNameRequired")]
     [InlineData("Place", "35,6", "139", "ValidationLatLonNumber")]
     [InlineData("Place", "35", "", "ValidationLatLonNumber")]
+    [InlineData("Place", "NaN", "135.7", "ValidationLatLonNumber")]
     [InlineData("Place", "90.5", "139", "ValidationLatitudeRange")]
     [InlineData("Place", "35", "-180.1", "ValidationLongitudeRange")]
     public void InvalidEntryGivesItsMessage(string name, string latitude, string longitude, string key)

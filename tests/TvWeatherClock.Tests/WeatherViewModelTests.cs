@@ -35,6 +35,12 @@ public sealed class WeatherViewModelTests
             viewModel.DailyRows.Select(row => $"{row.DayText} {row.ConditionText} {row.TemperatureText} {row.PrecipitationText}").ToArray());
         Assert.StartsWith("東京 晴れ 21℃  /  湿度45%", viewModel.TickerText);
         Assert.Equal("", viewModel.WarningText);
+
+        // Latin-script labels other than English are also kept apart from their values.
+        LocalizationService.Apply(LocalizationService.French);
+        viewModel.RefreshLocalizedTexts();
+        Assert.StartsWith("Humidité 45%  Vent 11,7 km/h  Précip. 0,0 mm", viewModel.DetailText);
+        Assert.Equal("Max. 22°C Min. 12°C", viewModel.DailyRows[0].TemperatureText);
     }
 
     [Fact]
@@ -72,16 +78,33 @@ public sealed class WeatherViewModelTests
         Assert.Equal(LocalizationService.Get("WeatherManualUpdateTooSoon"), viewModel.WarningText);
     }
 
-    private static WeatherViewModel CreateViewModel(HttpMessageHandler handler, bool useCache)
+    [Fact]
+    public void UnresolvedCurrentLocationIsNamedInTheActiveLanguage()
+    {
+        // Default settings are built before the saved language is applied.
+        LocalizationService.Apply(LocalizationService.English);
+        var settings = new AppSettings();
+        LocalizationService.Apply(LocalizationService.Japanese);
+
+        var viewModel = CreateViewModel(new FakeHttpHandler(ForecastJson), useCache: false, settings);
+
+        Assert.Equal("現在地を自動取得", viewModel.LocationText);
+    }
+
+    private static WeatherViewModel CreateViewModel(HttpMessageHandler handler, bool useCache, AppSettings? settings = null)
     {
         var log = new LogService();
         var provider = new FallbackWeatherProvider(
             new OpenMeteoWeatherProvider(new HttpClient(handler), timeoutSeconds: 10),
             new WeatherCacheService(log),
             log);
-        var settings = new AppSettings();
+        if (settings is null)
+        {
+            settings = new AppSettings();
+            settings.Weather.Location = new WeatherLocation { DisplayName = "東京", Latitude = 35.69, Longitude = 139.69 };
+        }
+
         settings.Weather.UseCache = useCache;
-        settings.Weather.Location = new WeatherLocation { DisplayName = "東京", Latitude = 35.69, Longitude = 139.69 };
         var service = new WeatherService(provider, new CurrentLocationService(log), new SettingsService(log, saveEnabled: false));
         return new WeatherViewModel(service, settings);
     }
