@@ -59,7 +59,7 @@ public sealed class MainClockWindowMouseController : IDisposable
         }
 
         // The window follows the cursor, so the offset from the press point is the step to move.
-        Vector offset = e.GetPosition(_window) - pressPoint;
+        var offset = e.GetPosition(_window) - pressPoint;
         if (!IsDragging
             && Math.Abs(offset.X) < SystemParameters.MinimumHorizontalDragDistance
             && Math.Abs(offset.Y) < SystemParameters.MinimumVerticalDragDistance)
@@ -107,7 +107,7 @@ public sealed class MainClockWindowMouseController : IDisposable
             return;
         }
 
-        bool moved = IsDragging;
+        var moved = IsDragging;
         _pressPoint = null;
         IsDragging = false;
         if (moved)

@@ -78,10 +78,10 @@ public sealed class MouseAvoidanceController : IDisposable
 
     private void OnCursorTimerTick(object? sender, EventArgs e)
     {
-        System.Drawing.Point cursor = System.Windows.Forms.Cursor.Position;
-        Point cursorInWindow = _window.PointFromScreen(new Point(cursor.X, cursor.Y));
+        var cursor = System.Windows.Forms.Cursor.Position;
+        var cursorInWindow = _window.PointFromScreen(new Point(cursor.X, cursor.Y));
         var bounds = new Rect(0, 0, _window.ActualWidth, _window.ActualHeight);
-        double margin = ReturnMargin * _getScale();
+        var margin = ReturnMargin * _getScale();
         bounds.Inflate(margin, margin);
         if (!bounds.Contains(cursorInWindow))
         {
@@ -106,7 +106,7 @@ public sealed class MouseAvoidanceController : IDisposable
             return;
         }
 
-        int style = GetWindowLong(_handle, GwlExStyle);
+        var style = GetWindowLong(_handle, GwlExStyle);
         SetWindowLong(_handle, GwlExStyle, enabled ? style | WsExTransparent : style & ~WsExTransparent);
     }
 

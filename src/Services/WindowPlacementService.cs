@@ -42,14 +42,14 @@ public sealed class WindowPlacementService
     /// </summary>
     public void EnsureVisible(Window window)
     {
-        WindowPlacementRect rect = GetRect(window);
-        PlacementScreenInfo[] screens = GetScreens(window);
+        var rect = GetRect(window);
+        var screens = GetScreens(window);
         if (WindowPlacementCalculator.IsVisibleOnAnyScreen(rect, screens))
         {
             return;
         }
 
-        WindowPlacementRect moved = WindowPlacementCalculator.MoveInsideNearestScreen(rect, screens);
+        var moved = WindowPlacementCalculator.MoveInsideNearestScreen(rect, screens);
         _log.Info($"Window moved inside the nearest screen: ({rect.Left}, {rect.Top}) -> ({moved.Left}, {moved.Top}).");
         MoveTo(window, moved);
     }
@@ -75,7 +75,7 @@ public sealed class WindowPlacementService
 
     private static PlacementScreenInfo[] GetScreens(Window window)
     {
-        DpiScale dpi = VisualTreeHelper.GetDpi(window);
+        var dpi = VisualTreeHelper.GetDpi(window);
         return System.Windows.Forms.Screen.AllScreens
             .Select(screen => new PlacementScreenInfo(
                 new Rect(

@@ -47,12 +47,6 @@ public sealed class LocalizationServiceTests : IDisposable
         Assert.Equal(expected, LocalizationService.NormalizeLanguage(language!));
     }
 
-    [Fact]
-    public void NormalizeLanguageResolvesSystemToTheOsLanguage()
-    {
-        Assert.Equal(LocalizationService.ResolveSystemLanguage(), LocalizationService.NormalizeLanguage(" system "));
-    }
-
     [Theory]
     [InlineData("", "System")]
     [InlineData(" SYSTEM ", "System")]

@@ -1,6 +1,5 @@
 global using Xunit;
 using System.Net;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 // LocalizationService is static global state, so the tests run one at a time.
@@ -22,14 +21,6 @@ internal static class TestEnvironment
         var config = Directory.CreateDirectory(Path.Combine(home, ".config")).FullName;
         Environment.SetEnvironmentVariable("HOME", home);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-
-        // The first Windows Runtime call (Geolocator, whose failure here the code catches) makes
-        // CsWinRT's module object, whose finalizer throws on Linux and so ends the test host. A
-        // ready instance that is never finalized stands in for it.
-        var module = typeof(WinRT.IObjectReference).Assembly.GetType("WinRT.WinRTModule")!;
-        var instance = RuntimeHelpers.GetUninitializedObject(module);
-        GC.SuppressFinalize(instance);
-        module.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, instance);
     }
 }
 

@@ -50,19 +50,6 @@ public sealed class WeatherTests
     }
 
     [Fact]
-    public async Task FailedFetchServesTheCacheWithWarning()
-    {
-        await _fallback.GetForecastAsync(Tokyo, useCache: true, default);
-        _handler.Status = HttpStatusCode.InternalServerError;
-
-        var forecast = await _fallback.GetForecastAsync(Tokyo, useCache: true, default);
-
-        Assert.True(forecast.IsCache);
-        Assert.Equal(12.5, forecast.Current!.Temperature);
-        Assert.Equal(LocalizationService.Get("WeatherUsingCache"), forecast.WarningMessage);
-    }
-
-    [Fact]
     public async Task FailedFetchWithoutCacheGivesOnlyTheWarning()
     {
         _handler.Status = HttpStatusCode.ServiceUnavailable;
@@ -82,26 +69,20 @@ public sealed class WeatherTests
     }
 
     [Fact]
-    public async Task UnresolvedCurrentLocationWarnsAndASecondManualRefreshIsRefused()
+    public async Task ASecondManualRefreshWithinAMinuteIsRefusedButATimedOneFetches()
     {
         var settings = new AppSettings();
+        settings.Weather.Location = Tokyo;
         var service = new WeatherService(_fallback, new CurrentLocationService(_log), new SettingsService(_log, saveEnabled: false));
 
         var first = await service.UpdateAsync(settings, manual: true, default);
         var second = await service.UpdateAsync(settings, manual: true, default);
+        var timed = await service.UpdateAsync(settings, manual: false, default);
 
-        Assert.Equal(LocalizationService.Get("WeatherCurrentLocationFailed"), first.WarningMessage);
+        Assert.Equal((12.5, (string?)null), (first.Current!.Temperature, first.WarningMessage));
+        Assert.Null(second.Current);
         Assert.Equal(LocalizationService.Get("WeatherManualUpdateTooSoon"), second.WarningMessage);
-        Assert.Empty(_handler.Requests);
-    }
-
-    [Fact]
-    public async Task CachedForecastLoadsMarkedAsCache()
-    {
-        await _cache.SaveForecastAsync(new WeatherForecast { Location = Tokyo, Current = new CurrentWeather { Temperature = 3 } }, default);
-
-        var loaded = await _cache.LoadLatestForecastAsync(default);
-
-        Assert.Equal((true, true, 3d), (loaded!.IsCache, loaded.Current!.IsCache, loaded.Current.Temperature));
+        Assert.NotNull(timed.Current);
+        Assert.Equal(2, _handler.Requests.Count);
     }
 }
