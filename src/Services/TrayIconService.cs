@@ -38,7 +38,6 @@ public sealed class TrayIconService : IDisposable
         _menu.Items.Add(new Separator());
         _exitItem = AddItem(() => ExitRequested?.Invoke(this, EventArgs.Empty));
         _menu.Opened += OnMenuOpened;
-        ApplyTheme(uiTheme);
 
         _notifyIcon = new Forms.NotifyIcon
         {
@@ -79,10 +78,12 @@ public sealed class TrayIconService : IDisposable
             + (isVisible ? string.Empty : LocalizationService.Get("TrayHiddenSuffix"));
     }
 
+    /// <summary>
+    /// The theme is applied each time the menu opens, when its items are in the visual tree.
+    /// </summary>
     public void ApplyTheme(string theme)
     {
         _uiTheme = theme;
-        UiThemeService.ApplyToContextMenu(_menu, theme);
     }
 
     public void ShowMenuAtCursor()
