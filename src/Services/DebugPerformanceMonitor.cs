@@ -188,5 +188,6 @@ public sealed class DebugPerformanceMonitor : IDisposable
         _timer.Tick -= OnTimerTick;
         // WriteComment swallows write errors, so Dispose does not throw.
         WriteComment("monitor stopped");
+        _process.Dispose();
     }
 }

@@ -126,6 +126,7 @@ public sealed class DebugPerformanceOptions
             TopMost.HasValue ? $"topmost={TopMost.Value}" : null,
             StrongTopMost.HasValue ? $"strongTopmost={StrongTopMost.Value}" : null,
             AvoidMouseCursor.HasValue ? $"avoidMouse={AvoidMouseCursor.Value}" : null,
+            StartVisible.HasValue ? $"startVisible={StartVisible.Value}" : null,
             OpaqueWindow.HasValue ? $"opaqueWindow={OpaqueWindow.Value}" : null,
             OutlineEnabled.HasValue ? $"outline={OutlineEnabled.Value}" : null,
             TickerFrameRate.HasValue ? $"tickerFps={TickerFrameRate.Value}" : null,

@@ -38,7 +38,7 @@ public static class DisplayModePresetCatalog
             textColor: "#FFF4F7FA",
             outlineColor: "#CC1F242A",
             backgroundEnabled: true,
-            backgroundColor: "#6FFFCCCB"),
+            backgroundColor: "#6F102040"),
         CreatePreset(
             "CompactClock",
             LocalizationService.Get("DisplayModeCompactClock"),

@@ -38,15 +38,16 @@ internal static class WindowPlacementCalculator
     {
         var screenList = screens.ToArray();
         var target = screenList.FirstOrDefault(screen => screen.IsPrimary);
-        // PlacementScreenInfo is compared by its working area, since FirstOrDefault gives a
-        // default value with an empty area when nothing matches. With no primary screen, the first
-        // screen is used. With no screens at all, a 1280x720 area at the origin is assumed.
-        if (target.WorkingArea.IsEmpty)
+        // When nothing matches, FirstOrDefault gives the default PlacementScreenInfo, whose
+        // zero-size working area is not IsEmpty, so it is compared with default as well. With no
+        // primary screen, the first screen is used. With no screens at all, a 1280x720 area at the
+        // origin is assumed.
+        if (target == default || target.WorkingArea.IsEmpty)
         {
             target = screenList.FirstOrDefault();
         }
 
-        var area = target.WorkingArea.IsEmpty
+        var area = target == default || target.WorkingArea.IsEmpty
             ? new Rect(0, 0, 1280, 720)
             : target.WorkingArea;
 

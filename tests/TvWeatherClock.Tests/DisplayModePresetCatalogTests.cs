@@ -14,6 +14,23 @@ public sealed class DisplayModePresetCatalogTests
         Assert.Equal(expectedKey, DisplayModePresetCatalog.Get(displayMode).Key);
     }
 
+    [Fact]
+    public void PresetPanelsAreDarkBehindTheirText()
+    {
+        // The colour-brightness rule: text and panel differ by at least 125 of 255.
+        static double Brightness(string hex)
+        {
+            var argb = Convert.ToUInt32(hex[1..], 16);
+            return 0.299 * ((argb >> 16) & 0xFF) + 0.587 * ((argb >> 8) & 0xFF) + 0.114 * (argb & 0xFF);
+        }
+
+        Assert.All(
+            DisplayModePresetCatalog.All.Where(preset => preset.BackgroundEnabled),
+            preset => Assert.True(
+                Brightness(preset.TextColor) - Brightness(preset.BackgroundColor) >= 125,
+                preset.Key));
+    }
+
     [Theory]
     [InlineData("compactclock", true, false, false)]
     [InlineData("Detail", false, true, false)]
