@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using MediaPoint = System.Windows.Point;
 using MediaRect = System.Windows.Rect;
 
 namespace TvWeatherClock.Controls
@@ -773,24 +770,8 @@ namespace TvWeatherClock.Controls
         /// brush with the same colour does not redraw. Any other brush is keyed by its instance
         /// plus opacity, so other edits made inside that same instance give an equal key.
         /// </summary>
-        private readonly struct BrushRenderKey : IEquatable<BrushRenderKey>
+        private readonly record struct BrushRenderKey(string Kind, Brush? Brush, System.Windows.Media.Color? Color, double Opacity)
         {
-            public BrushRenderKey(string Kind, Brush? Brush, System.Windows.Media.Color? Color, double Opacity)
-            {
-                this.Kind = Kind;
-                this.Brush = Brush;
-                this.Color = Color;
-                this.Opacity = Opacity;
-            }
-
-            public string Kind { get; init; }
-
-            public Brush? Brush { get; init; }
-
-            public System.Windows.Media.Color? Color { get; init; }
-
-            public double Opacity { get; init; }
-
             public static BrushRenderKey Create(Brush brush)
             {
                 if (brush is SolidColorBrush solidBrush)
@@ -808,69 +789,6 @@ namespace TvWeatherClock.Controls
                     null,
                     brush.Opacity);
             }
-
-            public override string ToString()
-            {
-                StringBuilder builder = new();
-                builder.Append("BrushRenderKey");
-                builder.Append(" { ");
-                if (PrintMembers(builder))
-                {
-                    builder.Append(' ');
-                }
-                builder.Append('}');
-
-                return builder.ToString();
-            }
-
-            private bool PrintMembers(StringBuilder builder)
-            {
-                builder.Append("Kind = ");
-                builder.Append((object?) Kind);
-                builder.Append(", Brush = ");
-                builder.Append((object?) Brush);
-                builder.Append(", Color = ");
-                builder.Append(Color.ToString());
-                builder.Append(", Opacity = ");
-                builder.Append(Opacity.ToString());
-                return true;
-            }
-
-            public static bool operator !=(BrushRenderKey left, BrushRenderKey right)
-            {
-                return !(left == right);
-            }
-
-            public static bool operator ==(BrushRenderKey left, BrushRenderKey right)
-            {
-                return left.Equals(right);
-            }
-
-            public override int GetHashCode()
-            {
-                return (((EqualityComparer<string>.Default.GetHashCode(Kind) * -1521134295 + EqualityComparer<Brush?>.Default.GetHashCode(Brush)) * -1521134295 + EqualityComparer<System.Windows.Media.Color?>.Default.GetHashCode(Color)) * -1521134295 + EqualityComparer<double>.Default.GetHashCode(Opacity));
-            }
-
-            public override bool Equals(object? obj)
-            {
-                return obj is BrushRenderKey && Equals((BrushRenderKey)obj);
-            }
-
-            public bool Equals(BrushRenderKey other)
-            {
-                return EqualityComparer<string>.Default.Equals(Kind, other.Kind) &&
-                       EqualityComparer<Brush?>.Default.Equals(Brush, other.Brush) &&
-                       EqualityComparer<System.Windows.Media.Color?>.Default.Equals(Color, other.Color) &&
-                       EqualityComparer<double>.Default.Equals(Opacity, other.Opacity);
-            }
-
-            public void Deconstruct(out string Kind, out Brush? Brush, out System.Windows.Media.Color? Color, out double Opacity)
-            {
-                Kind = this.Kind;
-                Brush = this.Brush;
-                Color = this.Color;
-                Opacity = this.Opacity;
-            }
         }
 
         /// <summary>
@@ -878,118 +796,15 @@ namespace TvWeatherClock.Controls
         /// unchanged. PixelsPerDip is included so a DPI change rebuilds the layout. Foreground is
         /// passed to the builder but is not part of this key.
         /// </summary>
-        private readonly struct TickerTextLayoutKey : IEquatable<TickerTextLayoutKey>
-        {
-            public TickerTextLayoutKey(string Text, string FontFamily, FontWeight FontWeight, double FontSize, double PixelsPerDip)
-            {
-                this.Text = Text;
-                this.FontFamily = FontFamily;
-                this.FontWeight = FontWeight;
-                this.FontSize = FontSize;
-                this.PixelsPerDip = PixelsPerDip;
-            }
-
-            public string Text { get; init; }
-
-            public string FontFamily { get; init; }
-
-            public FontWeight FontWeight { get; init; }
-
-            public double FontSize { get; init; }
-
-            public double PixelsPerDip { get; init; }
-
-            public override string ToString()
-            {
-                StringBuilder builder = new();
-                builder.Append("TickerTextLayoutKey");
-                builder.Append(" { ");
-                if (PrintMembers(builder))
-                {
-                    builder.Append(' ');
-                }
-                builder.Append('}');
-
-                return builder.ToString();
-            }
-
-            private bool PrintMembers(StringBuilder builder)
-            {
-                builder.Append("Text = ");
-                builder.Append((object?) Text);
-                builder.Append(", FontFamily = ");
-                builder.Append((object?) FontFamily);
-                builder.Append(", FontWeight = ");
-                builder.Append(FontWeight.ToString());
-                builder.Append(", FontSize = ");
-                builder.Append(FontSize.ToString());
-                builder.Append(", PixelsPerDip = ");
-                builder.Append(PixelsPerDip.ToString());
-                return true;
-            }
-
-            public static bool operator !=(TickerTextLayoutKey left, TickerTextLayoutKey right)
-            {
-                return !(left == right);
-            }
-
-            public static bool operator ==(TickerTextLayoutKey left, TickerTextLayoutKey right)
-            {
-                return left.Equals(right);
-            }
-
-            public override int GetHashCode()
-            {
-                return ((((EqualityComparer<string>.Default.GetHashCode(Text) * -1521134295 + EqualityComparer<string>.Default.GetHashCode(FontFamily)) * -1521134295 + EqualityComparer<FontWeight>.Default.GetHashCode(FontWeight)) * -1521134295 + EqualityComparer<double>.Default.GetHashCode(FontSize)) * -1521134295 + EqualityComparer<double>.Default.GetHashCode(PixelsPerDip));
-            }
-
-            public override bool Equals(object? obj)
-            {
-                return obj is TickerTextLayoutKey && Equals((TickerTextLayoutKey)obj);
-            }
-
-            public bool Equals(TickerTextLayoutKey other)
-            {
-                return EqualityComparer<string>.Default.Equals(Text, other.Text) &&
-                       EqualityComparer<string>.Default.Equals(FontFamily, other.FontFamily) &&
-                       EqualityComparer<FontWeight>.Default.Equals(FontWeight, other.FontWeight) &&
-                       EqualityComparer<double>.Default.Equals(FontSize, other.FontSize) &&
-                       EqualityComparer<double>.Default.Equals(PixelsPerDip, other.PixelsPerDip);
-            }
-
-            public void Deconstruct(out string Text, out string FontFamily, out FontWeight FontWeight, out double FontSize, out double PixelsPerDip)
-            {
-                Text = this.Text;
-                FontFamily = this.FontFamily;
-                FontWeight = this.FontWeight;
-                FontSize = this.FontSize;
-                PixelsPerDip = this.PixelsPerDip;
-            }
-        }
+        private readonly record struct TickerTextLayoutKey(string Text, string FontFamily, FontWeight FontWeight, double FontSize, double PixelsPerDip);
 
         /// <summary>
         /// Inputs that decide the drawn text; EnsureTextVisualRendered redraws only when this key
         /// changes. The layout is compared with its type's default equality, and BuildTextLayout
         /// clears _renderKey whenever it replaces the layout.
         /// </summary>
-        private readonly struct TickerTextRenderKey : IEquatable<TickerTextRenderKey>
+        private readonly record struct TickerTextRenderKey(TickerTextLayout Layout, BrushRenderKey Foreground, BrushRenderKey Stroke, double StrokeThickness)
         {
-            public TickerTextRenderKey(TickerTextLayout Layout, BrushRenderKey Foreground, BrushRenderKey Stroke, double StrokeThickness)
-            {
-                this.Layout = Layout;
-                this.Foreground = Foreground;
-                this.Stroke = Stroke;
-                this.StrokeThickness = StrokeThickness;
-            }
-
-            public TickerTextLayout Layout { get; init; }
-
-            public BrushRenderKey Foreground { get; init; }
-
-            public BrushRenderKey Stroke { get; init; }
-
-            public double StrokeThickness { get; init; }
-
             /// <summary>
             /// The layout is taken as non-null: both callers reach here only after _textLayout was
             /// checked.
@@ -1005,69 +820,6 @@ namespace TvWeatherClock.Controls
                     BrushRenderKey.Create(foreground),
                     BrushRenderKey.Create(stroke),
                     strokeThickness);
-            }
-
-            public override string ToString()
-            {
-                StringBuilder builder = new();
-                builder.Append("TickerTextRenderKey");
-                builder.Append(" { ");
-                if (PrintMembers(builder))
-                {
-                    builder.Append(' ');
-                }
-                builder.Append('}');
-
-                return builder.ToString();
-            }
-
-            private bool PrintMembers(StringBuilder builder)
-            {
-                builder.Append("Layout = ");
-                builder.Append((object?) Layout);
-                builder.Append(", Foreground = ");
-                builder.Append(Foreground.ToString());
-                builder.Append(", Stroke = ");
-                builder.Append(Stroke.ToString());
-                builder.Append(", StrokeThickness = ");
-                builder.Append(StrokeThickness.ToString());
-                return true;
-            }
-
-            public static bool operator !=(TickerTextRenderKey left, TickerTextRenderKey right)
-            {
-                return !(left == right);
-            }
-
-            public static bool operator ==(TickerTextRenderKey left, TickerTextRenderKey right)
-            {
-                return left.Equals(right);
-            }
-
-            public override int GetHashCode()
-            {
-                return (((EqualityComparer<TickerTextLayout>.Default.GetHashCode(Layout) * -1521134295 + EqualityComparer<BrushRenderKey>.Default.GetHashCode(Foreground)) * -1521134295 + EqualityComparer<BrushRenderKey>.Default.GetHashCode(Stroke)) * -1521134295 + EqualityComparer<double>.Default.GetHashCode(StrokeThickness));
-            }
-
-            public override bool Equals(object? obj)
-            {
-                return obj is TickerTextRenderKey && Equals((TickerTextRenderKey)obj);
-            }
-
-            public bool Equals(TickerTextRenderKey other)
-            {
-                return EqualityComparer<TickerTextLayout>.Default.Equals(Layout, other.Layout) &&
-                       EqualityComparer<BrushRenderKey>.Default.Equals(Foreground, other.Foreground) &&
-                       EqualityComparer<BrushRenderKey>.Default.Equals(Stroke, other.Stroke) &&
-                       EqualityComparer<double>.Default.Equals(StrokeThickness, other.StrokeThickness);
-            }
-
-            public void Deconstruct(out TickerTextLayout Layout, out BrushRenderKey Foreground, out BrushRenderKey Stroke, out double StrokeThickness)
-            {
-                Layout = this.Layout;
-                Foreground = this.Foreground;
-                Stroke = this.Stroke;
-                StrokeThickness = this.StrokeThickness;
             }
         }
     }
