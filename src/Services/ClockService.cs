@@ -91,10 +91,6 @@ public sealed class ClockService
         // delay is 18750 ms, landing on 12:01:00. On an exact boundary, the remainder 0 gives a
         // full period.
         var delay = boundaryMilliseconds - remainder;
-        if (delay == boundaryMilliseconds)
-        {
-            delay = boundaryMilliseconds;
-        }
 
         // The 100 ms floor keeps the timer from firing almost immediately just before a boundary;
         // at .950 the wait becomes 100 ms, not 50.

@@ -59,8 +59,8 @@ public sealed class SettingsLocationInputController
 			return true;
 		}
 		// The fallback passed to the parser is, in order: the search result last applied, then the
-		// selected preset, then the stored location; it is presumably what the parser draws from
-		// for any values not typed into the boxes.
+		// selected preset, then the stored location; the parser keeps its JMA codes while the typed
+		// coordinates are still its own.
 		if (LocationInputParser.TryCreateCustomLocation(_displayNameBox.Text, _prefectureBox.Text, _latitudeBox.Text, _longitudeBox.Text, _customLocationFallback ?? selectedLocation ?? weatherSettings.Location, out var location, out var error))
 		{
 			weatherSettings.Location = location;

@@ -91,8 +91,8 @@ internal static class WindowPlacementCalculator
         // Size is shrunk to fit inside twice the 8-pixel margin, and never goes below 1. For
         // example, a window 2000 wide on a 1920 area becomes 1904 wide, with left clamped to
         // area.Left + 8.
-        var width = Math.Min(Math.Max(1, window.Width), Math.Max(1, area.Width - 16));
-        var height = Math.Min(Math.Max(1, window.Height), Math.Max(1, area.Height - 16));
+        var width = Math.Min(Math.Max(1, window.Width), Math.Max(1, area.Width - DefaultMargin * 2));
+        var height = Math.Min(Math.Max(1, window.Height), Math.Max(1, area.Height - DefaultMargin * 2));
         var minLeft = area.Left + DefaultMargin;
         var maxLeft = area.Right - width - DefaultMargin;
         var minTop = area.Top + DefaultMargin;
